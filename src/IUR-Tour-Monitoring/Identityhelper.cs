@@ -1,0 +1,27 @@
+using System;
+using System.Linq;
+using System.Text;
+
+namespace SabreTourMonitoring
+{
+    public class Identityhelper
+    {
+        public string GenerateId()
+        {
+            var builder = new StringBuilder();
+
+            Enumerable
+                .Range(65, 26)
+                .Select(e => ((char)e).ToString())
+                .Concat(Enumerable.Range(97, 26).Select(e => ((char)e).ToString()))
+                .Concat(Enumerable.Range(0, 10).Select(e => e.ToString()))
+                .OrderBy(e => Guid.NewGuid())
+                .Take(11)
+                .ToList().ForEach(e => builder.Append(e));
+
+            string id = builder.ToString();
+
+            return id;
+        }
+    }
+}
