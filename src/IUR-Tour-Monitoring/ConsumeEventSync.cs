@@ -266,7 +266,7 @@ namespace SabreTourMonitoring
         }
         public async Task<bool> UpdatePCCJson(List<string> Pcclist)
         {
-            string filePath = @"C:\FileWatcher\SabreWatcherTour.json"; // Use @ for verbatim string literals
+            string filePath = @"C:/FileWatcher/SabreWatcherTour.json"; // Use @ for verbatim string literals
             string folderPath = Path.GetDirectoryName(filePath); // Get the directory path
 
             try

@@ -12,7 +12,7 @@ namespace SabreTourMonitoring
     {
         private FileSystemWatcher fileSystemWatcher;
         private static DateTime lastProcessedFileDate = DateTime.MinValue;
-        private static string lastProcessedTimePath = "C:\\FileWatcher\\last_processed.txt";
+        private static string lastProcessedTimePath = "C:/FileWatcher/last_processed.txt";
         private static Timer checkTimer;
         private static string folderToCopy;
         private static string folderToCopyForSabre;
@@ -235,7 +235,7 @@ namespace SabreTourMonitoring
 
         private void LoadConfig()
         {
-            using (var r = new StreamReader("C:\\FileWatcher\\SabreWatcherTour.json"))
+            using (var r = new StreamReader("C:/FileWatcher/SabreWatcherTour.json"))
             {
                 string json = r.ReadToEnd();
                 var jsSer = new JavaScriptSerializer();
