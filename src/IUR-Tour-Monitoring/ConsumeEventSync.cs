@@ -22,7 +22,7 @@ namespace SabreTourMonitoring
 
         internal Queue<IURMaster> iurque = new Queue<IURMaster>();
 
-        public async void IURData(string FilePath, string Id, string FileName)
+        public async Task IURData(string FilePath, string Id, string FileName)
         {
             try
             {

@@ -215,7 +215,7 @@ namespace SabreTourMonitoring
                     {
                         if (fileExtension == ".txt" || fileExtension == ".pnr" || fileExtension == ".sf" || fileExtension == ".iur")
                         {
-                            objSync.IURData(filePath, id, fileName);
+                            await objSync.IURData(filePath, id, fileName);
                         }
 
                         break; // Exit loop once processed
