@@ -34,12 +34,12 @@ namespace SabreTourMonitoring.Tests
             listener.Stop();
 
             var settings = JObject.Parse(File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "SabreWatcherTour.json")));
+            api = new EtpirStandIn(address, (string)settings["UserName"], (string)settings["Password"], apiPccList, Path.Combine(root, "api"));
             settings["TokenPath"] = address;
             settings["Interval"] = 60;
             editSettings?.Invoke(settings);
             File.WriteAllText(Path.Combine(root, "C:/FileWatcher/SabreWatcherTour.json"), settings.ToString());
 
-            api = new EtpirStandIn(address, "monitor", "monitor-pass", apiPccList, Path.Combine(root, "api"));
             api.Start();
             Environment.CurrentDirectory = root;
         }
