@@ -96,6 +96,7 @@ namespace SabreTourMonitoring
                     catch (Exception ex)
                     {
                         Console.WriteLine("[Initial Copy Error] " + ex.Message);
+                        break;
                     }
                 }
             }
@@ -228,7 +229,7 @@ namespace SabreTourMonitoring
                 catch (Exception ex)
                 {
                     Console.WriteLine("[ProcessFile Error] " + ex.Message);
-                    break;
+                    throw;
                 }
             }
         }

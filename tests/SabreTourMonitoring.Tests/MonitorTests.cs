@@ -31,6 +31,33 @@ namespace SabreTourMonitoring.Tests
         }
 
         [Fact]
+        public void FileThatFailsIsTakenAgainAtTheNextStart()
+        {
+            using (var folder = new MonitorFolder(SamplePcc))
+            {
+                string tokenPath = (string)folder.Settings["TokenPath"];
+                void PointApiAt(string address) => File.WriteAllText("C:/FileWatcher/SabreWatcherTour.json", new JObject(folder.Settings) { ["TokenPath"] = address }.ToString());
+
+                // The API is down while PNR1 is processed.
+                PointApiAt("http://127.0.0.1:1/");
+                folder.DropIur("PNR1.iur");
+                new FileInputMonitorSabre();
+                PointApiAt(tokenPath);
+
+                // PNR2 is still held open by Sabre when it is copied; PNR3 comes after it.
+                folder.DropIur("PNR2.iur");
+                folder.DropIur("PNR3.iur");
+                using (new FileStream("C:/FileWatcher/Sabre/PNR2.iur", FileMode.Open, FileAccess.ReadWrite, FileShare.None))
+                {
+                    new FileInputMonitorSabre();
+                }
+                new FileInputMonitorSabre();
+
+                Assert.Equal(new[] { "PNR1.iur", "PNR2.iur", "PNR3.iur" }, folder.Stored("InsertSabreFileMonitoringInfo").Select(r => (string)r["fileName"]));
+            }
+        }
+
+        [Fact]
         public void WhitelistIsRefreshedFromTheApi()
         {
             using (var folder = new MonitorFolder(new[] { "X1Y2", "Q7R8" }))
