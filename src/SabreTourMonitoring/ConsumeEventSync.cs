@@ -72,14 +72,7 @@ namespace SabreTourMonitoring
                         client.DefaultRequestHeaders.Add("Authorization", "Bearer " + accessToken.access_token);
                         Thread.Sleep(1000);
                         foreach (var item in iurque) {
-                            bool pccnUmberExist = items.WhitlistPCC.Contains(item.M0Segments.BookingAgentDutyLocator);
-                            if (pccnUmberExist)
-                            {
-                                IsAllowedPCC = true;
-                            }
-                            else {
-                                IsAllowedPCC = false;
-                            }
+                            IsAllowedPCC = items.WhitlistPCC.Contains(item.M0Segments.BookingAgentDutyLocator);
                             if (!IsAllowedPCC)
                             {
                                 File.Delete(FilePath);
@@ -95,17 +88,15 @@ namespace SabreTourMonitoring
 
                                 if (response.IsSuccessStatusCode)
                                 {
-                                    Uri ncrUrl = response.Headers.Location;
-                                    Console.WriteLine(ncrUrl);
+                                    Console.WriteLine(response.Headers.Location);
                                     Console.WriteLine(response);
 
-                                    bool Exist = File.Exists(destinationFile);
-                                    if (Exist)
+                                    if (File.Exists(destinationFile))
                                     {
                                         Random rnd = new Random();
                                         int randonmNum = rnd.Next(100000, 999999);
                                         string destinationFileName = Path.Combine(Path.GetDirectoryName(destinationFile),
-                                         Path.GetFileNameWithoutExtension(destinationFile) + string.Format("_Duplicate_" + randonmNum.ToString()) +
+                                         Path.GetFileNameWithoutExtension(destinationFile) + "_Duplicate_" + randonmNum +
                                          Path.GetExtension(destinationFile));
                                         if (!File.Exists(destinationFileName))
                                         {
@@ -122,8 +113,7 @@ namespace SabreTourMonitoring
                                 else
                                 {
                                     Console.WriteLine(jsonString.Result.Trim());
-                                    bool Exist = File.Exists(errorDestinationFile);
-                                    if (!Exist)
+                                    if (!File.Exists(errorDestinationFile))
                                     {
                                         File.Move(FilePath, errorDestinationFile);
                                     }
@@ -132,7 +122,7 @@ namespace SabreTourMonitoring
                                         Random rnd = new Random();
                                         int randonmNum = rnd.Next(100000, 999999);
                                         string destinationFileName = Path.Combine(Path.GetDirectoryName(errorDestinationFile),
-                                         Path.GetFileNameWithoutExtension(errorDestinationFile) + string.Format("_Duplicate_" + randonmNum.ToString()) +
+                                         Path.GetFileNameWithoutExtension(errorDestinationFile) + "_Duplicate_" + randonmNum +
                                          Path.GetExtension(errorDestinationFile));
                                         if (!File.Exists(destinationFileName))
                                         {
@@ -157,8 +147,7 @@ namespace SabreTourMonitoring
 
                             Console.WriteLine("Save Failed. Please Check your File Format with Sabre. FileName : " + FileName);
                             Console.WriteLine(ex.Message);
-                            bool Exist = File.Exists(errorDestinationFile);
-                            if (!Exist)
+                            if (!File.Exists(errorDestinationFile))
                             {
                                 File.Move(FilePath, errorDestinationFile);
                             }
@@ -174,8 +163,7 @@ namespace SabreTourMonitoring
                             
                             Console.WriteLine("Save Failed. Please Check your File Format with Sabre. FileName : " + FileName);
                             Console.WriteLine(ex.Message);
-                            bool Exist = File.Exists(errorDestinationFile);
-                            if (!Exist)
+                            if (!File.Exists(errorDestinationFile))
                             {
                                 File.Move(FilePath, errorDestinationFile);
                             }
@@ -184,7 +172,7 @@ namespace SabreTourMonitoring
                                 Random rnd = new Random();
                                 int randonmNum = rnd.Next(100000, 999999);
                                 string destinationFileName = Path.Combine(Path.GetDirectoryName(errorDestinationFile),
-                                 Path.GetFileNameWithoutExtension(errorDestinationFile) + string.Format("_Duplicate_" + randonmNum.ToString()) +
+                                 Path.GetFileNameWithoutExtension(errorDestinationFile) + "_Duplicate_" + randonmNum +
                                  Path.GetExtension(errorDestinationFile));
                                 if (!File.Exists(destinationFileName))
                                 {
@@ -266,7 +254,7 @@ namespace SabreTourMonitoring
         }
         public async Task<bool> UpdatePCCJson(List<string> Pcclist)
         {
-            string filePath = @"C:/FileWatcher/SabreWatcherTour.json"; // Use @ for verbatim string literals
+            string filePath = "C:/FileWatcher/SabreWatcherTour.json";
             string folderPath = Path.GetDirectoryName(filePath); // Get the directory path
 
             try

@@ -184,7 +184,7 @@ namespace SabreTourMonitoring
                 File.Copy(sourceFile, destinationPath, true);
                 Console.WriteLine("Copied: " + fileName);
 
-                ProcessFile(destinationPath, fileName); // Reuse your existing logic
+                ProcessFile(destinationPath, fileName);
             }
             catch (IOException ex)
             {
@@ -209,8 +209,7 @@ namespace SabreTourMonitoring
             {
                 try
                 {
-                    Identityhelper rh = new Identityhelper();
-                    string id = rh.GenerateId();
+                    string id = new Identityhelper().GenerateId();
 
                     using (var objSync = new ConsumeEventSync())
                     {

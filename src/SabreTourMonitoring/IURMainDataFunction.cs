@@ -53,8 +53,7 @@ namespace SabreTourMonitoring
 
         public List<M1Segment> GetM1SegmentData(string fullpath, string Id)
         {
-            string yourFilePath = fullpath;
-            string path = yourFilePath.Replace(@"\\", @"\");
+            string path = fullpath.Replace(@"\\", @"\");
             List<M1Segment> m1SegmentDatas = new List<M1Segment>();
 
             using (StreamReader sr = new StreamReader(path))
@@ -297,8 +296,7 @@ namespace SabreTourMonitoring
         public List<M2Segment> GetM2SegmentData(string fullpath, string Id)
         {
 
-            string yourFilePath = fullpath;
-            string path = yourFilePath.Replace(@"\\", @"\");
+            string path = fullpath.Replace(@"\\", @"\");
             List<M2Segment> m2SegmentDatas = new List<M2Segment>();
 
             using (StreamReader sr = new StreamReader(path))
@@ -356,8 +354,7 @@ namespace SabreTourMonitoring
         }
         public List<M3Segment> GetM3SegmentData(string fullpath, string Id)
         {
-            string yourFilePath = fullpath;
-            string path = yourFilePath.Replace(@"\\", @"\");
+            string path = fullpath.Replace(@"\\", @"\");
             List<M3Segment> m3SegmentDatas = new List<M3Segment>();
 
             using (StreamReader sr = new StreamReader(path))
@@ -403,8 +400,7 @@ namespace SabreTourMonitoring
         }
         public M6Segment GetM6SegmentData(string fullpath, string Id)
         {
-            string yourFilePath = fullpath;
-            string path = yourFilePath.Replace(@"\\", @"\");
+            string path = fullpath.Replace(@"\\", @"\");
 
             M6Segment m6SegmentData = new M6Segment();
             using (StreamReader sr = new StreamReader(path))
@@ -419,8 +415,7 @@ namespace SabreTourMonitoring
                         {
                             if (Regex.IsMatch(str, "ROE"))
                             {
-                                string input = null;
-                                input = Regex.Replace(str, ".*ROE", "");
+                                string input = Regex.Replace(str, ".*ROE", "");
                                 m6SegmentData.RateOfExchange = input.Substring(0, 3).Trim();
                                 return m6SegmentData;
                             }
@@ -438,8 +433,7 @@ namespace SabreTourMonitoring
         }
         public List<M4Segment> GetM4SegmentData(string fullpath, string Id)
         {
-            string yourFilePath = fullpath;
-            string path = yourFilePath.Replace(@"\\", @"\");
+            string path = fullpath.Replace(@"\\", @"\");
             List<M4Segment> m4SegmentDatas = new List<M4Segment>();
 
             using (StreamReader sr = new StreamReader(path))
@@ -472,8 +466,7 @@ namespace SabreTourMonitoring
 
         public FreeForm GetTicketingStaffName(string fullpath, string Id)
         {
-            string yourFilePath = fullpath;
-            string path = yourFilePath.Replace(@"\\", @"/");
+            string path = fullpath.Replace(@"\\", @"/");
 
             string value = "";
             FreeForm obj = new FreeForm();
@@ -515,8 +508,7 @@ namespace SabreTourMonitoring
         }
         public M9CustomerData GetCustomerCode(string fullpath, string Id)
         {
-            string yourFilePath = fullpath;
-            string path = yourFilePath.Replace(@"\\", @"/");
+            string path = fullpath.Replace(@"\\", @"/");
             string value = "";
             M9CustomerData obj = new M9CustomerData();
             using (StreamReader sr = new StreamReader(path))
@@ -550,8 +542,7 @@ namespace SabreTourMonitoring
         public List<M5SecondaryPassengerData> GetM5SegmentData(string fullpath, string Id)
         {
 
-            string yourFilePath = fullpath;
-            string path = yourFilePath.Replace(@"\\", @"\");
+            string path = fullpath.Replace(@"\\", @"\");
             List<M5SecondaryPassengerData> m5SegmentDatas = new List<M5SecondaryPassengerData>();
 
             using (StreamReader sr = new StreamReader(path))

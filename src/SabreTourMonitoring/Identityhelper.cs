@@ -19,9 +19,7 @@ namespace SabreTourMonitoring
                 .Take(11)
                 .ToList().ForEach(e => builder.Append(e));
 
-            string id = builder.ToString();
-
-            return id;
+            return builder.ToString();
         }
     }
 }
