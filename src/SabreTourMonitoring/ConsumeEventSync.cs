@@ -34,23 +34,23 @@ namespace SabreTourMonitoring
 
                 using (var client = new HttpClient())
                 {
-                    (ConfigFileWatcher items, string responseStream) = await Authentication(client);
+                    (ConfigFileWatcher config, string tokenJson) = await Authentication(client);
                     bool IsAllowedPCC = false;
-                    string errorDestinationFile = items.FolderToError + FileName;
+                    string errorDestinationFile = config.FolderToError + FileName;
                     try
                     {
                         var iurMainData = new IURMainDataFunction();
 
                         var iurTotalData = new IURMaster { 
-                            CompanyName = items.CompanyName??"",
-                            CompanyBranch  = items.CompanyBranch??"",
-                            TenentId = items.TenentId,
-                            BranchId = items.BranchId,
-                            TenentCode = items.TenentCode,
+                            CompanyName = config.CompanyName??"",
+                            CompanyBranch  = config.CompanyBranch??"",
+                            TenentId = config.TenentId,
+                            BranchId = config.BranchId,
+                            TenentCode = config.TenentCode,
                             FileName = FileName,
                             SupplierCode = "1S",
-                            URL = items.IPForAPI,
-                            ApiConfigId = items.TenentApiConfig,
+                            URL = config.IPForAPI,
+                            ApiConfigId = config.TenentApiConfig,
                             FreeForm = iurMainData.GetTicketingStaffName(FilePath, Id),
                             Identity = iurMainData.GetIurIdentity(FilePath, Id),
                             M0Segments = iurMainData.GetM0Data(FilePath, Id),
@@ -66,13 +66,13 @@ namespace SabreTourMonitoring
                         var data = JsonConvert.SerializeObject(iurTotalData);
                         iurque.Enqueue(iurTotalData);
 
-                        var destinationFile = items.FolderToMove + FileName;
-                        var accessToken = JsonConvert.DeserializeObject<AccessTokenViewModel>(responseStream);
+                        var destinationFile = config.FolderToMove + FileName;
+                        var accessToken = JsonConvert.DeserializeObject<AccessTokenViewModel>(tokenJson);
                         client.DefaultRequestHeaders.Accept.Clear();
                         client.DefaultRequestHeaders.Add("Authorization", "Bearer " + accessToken.access_token);
                         Thread.Sleep(1000);
                         foreach (var item in iurque) {
-                            IsAllowedPCC = items.WhitlistPCC.Contains(item.M0Segments.BookingAgentDutyLocator);
+                            IsAllowedPCC = config.WhitlistPCC.Contains(item.M0Segments.BookingAgentDutyLocator);
                             if (!IsAllowedPCC)
                             {
                                 File.Delete(FilePath);
@@ -94,9 +94,9 @@ namespace SabreTourMonitoring
                                     if (File.Exists(destinationFile))
                                     {
                                         Random rnd = new Random();
-                                        int randonmNum = rnd.Next(100000, 999999);
+                                        int randomNum = rnd.Next(100000, 999999);
                                         string destinationFileName = Path.Combine(Path.GetDirectoryName(destinationFile),
-                                         Path.GetFileNameWithoutExtension(destinationFile) + "_Duplicate_" + randonmNum +
+                                         Path.GetFileNameWithoutExtension(destinationFile) + "_Duplicate_" + randomNum +
                                          Path.GetExtension(destinationFile));
                                         if (!File.Exists(destinationFileName))
                                         {
@@ -120,9 +120,9 @@ namespace SabreTourMonitoring
                                     else
                                     {
                                         Random rnd = new Random();
-                                        int randonmNum = rnd.Next(100000, 999999);
+                                        int randomNum = rnd.Next(100000, 999999);
                                         string destinationFileName = Path.Combine(Path.GetDirectoryName(errorDestinationFile),
-                                         Path.GetFileNameWithoutExtension(errorDestinationFile) + "_Duplicate_" + randonmNum +
+                                         Path.GetFileNameWithoutExtension(errorDestinationFile) + "_Duplicate_" + randomNum +
                                          Path.GetExtension(errorDestinationFile));
                                         if (!File.Exists(destinationFileName))
                                         {
@@ -170,9 +170,9 @@ namespace SabreTourMonitoring
                             else
                             {
                                 Random rnd = new Random();
-                                int randonmNum = rnd.Next(100000, 999999);
+                                int randomNum = rnd.Next(100000, 999999);
                                 string destinationFileName = Path.Combine(Path.GetDirectoryName(errorDestinationFile),
-                                 Path.GetFileNameWithoutExtension(errorDestinationFile) + "_Duplicate_" + randonmNum +
+                                 Path.GetFileNameWithoutExtension(errorDestinationFile) + "_Duplicate_" + randomNum +
                                  Path.GetExtension(errorDestinationFile));
                                 if (!File.Exists(destinationFileName))
                                 {
@@ -195,8 +195,8 @@ namespace SabreTourMonitoring
                     {
                         json = r.ReadToEnd();
                     }
-                    var items = JsonConvert.DeserializeObject<ConfigFileWatcher>(json);
-                    client.BaseAddress = new Uri(items.TokenPath??"");
+                    var config = JsonConvert.DeserializeObject<ConfigFileWatcher>(json);
+                    client.BaseAddress = new Uri(config.TokenPath??"");
                     client.DefaultRequestHeaders.Accept.Clear();
                     client.DefaultRequestHeaders.Accept.Add(
                         new System.Net.Http.Headers.MediaTypeWithQualityHeaderValue("application/json"));
@@ -204,16 +204,16 @@ namespace SabreTourMonitoring
                     var body = new List<KeyValuePair<string, string>>
                     {
                         new KeyValuePair<string, string>("grant_type", "password"),
-                        new KeyValuePair<string, string>("username", items.UserName??""),
-                        new KeyValuePair<string, string>("password", items.Password??"")
+                        new KeyValuePair<string, string>("username", config.UserName??""),
+                        new KeyValuePair<string, string>("password", config.Password??"")
                     };
 
                     var content = new FormUrlEncodedContent(body);
 
-                    var responsecontec = await client.PostAsync("token", content);
+                    var tokenResponse = await client.PostAsync("token", content);
 
-                    var responseStream = await responsecontec.Content.ReadAsStringAsync();
-                    var accessToken = JsonConvert.DeserializeObject<AccessTokenViewModel>(responseStream);
+                    var tokenJson = await tokenResponse.Content.ReadAsStringAsync();
+                    var accessToken = JsonConvert.DeserializeObject<AccessTokenViewModel>(tokenJson);
                     client.DefaultRequestHeaders.Accept.Clear();
                     client.DefaultRequestHeaders.Add("Authorization", "Bearer " + accessToken.access_token);
 
@@ -228,9 +228,9 @@ namespace SabreTourMonitoring
             List<string> PCCList = new List<string>();
             using (var client = new HttpClient())
             {
-                var (items, responseStream) = await Authentication(client);
+                var (config, tokenJson) = await Authentication(client);
 
-                var accessToken = JsonConvert.DeserializeObject<AccessTokenViewModel>(responseStream);
+                var accessToken = JsonConvert.DeserializeObject<AccessTokenViewModel>(tokenJson);
                 client.DefaultRequestHeaders.Accept.Clear();
                 client.DefaultRequestHeaders.Add("Authorization", "Bearer " + accessToken.access_token);
 
@@ -302,7 +302,7 @@ namespace SabreTourMonitoring
             }
         }
 
-        private static async Task<(ConfigFileWatcher items, string responseStream)> Authentication(HttpClient client)
+        private static async Task<(ConfigFileWatcher config, string tokenJson)> Authentication(HttpClient client)
         {
             client.Timeout = TimeSpan.FromMinutes(15);
 
@@ -312,8 +312,8 @@ namespace SabreTourMonitoring
                 json = r.ReadToEnd();
             }
 
-            var items = JsonConvert.DeserializeObject<ConfigFileWatcher>(json);
-            client.BaseAddress = new Uri(items.TokenPath??"");
+            var config = JsonConvert.DeserializeObject<ConfigFileWatcher>(json);
+            client.BaseAddress = new Uri(config.TokenPath??"");
             client.DefaultRequestHeaders.Accept.Clear();
             client.DefaultRequestHeaders.Accept.Add(
                 new System.Net.Http.Headers.MediaTypeWithQualityHeaderValue("application/json"));
@@ -321,16 +321,16 @@ namespace SabreTourMonitoring
             var body = new List<KeyValuePair<string, string>>
                             {
                                 new KeyValuePair<string, string>("grant_type", "password"),
-                                new KeyValuePair<string, string>("username", items.UserName??""),
-								new KeyValuePair<string, string>("password", items.Password??"")
+                                new KeyValuePair<string, string>("username", config.UserName??""),
+								new KeyValuePair<string, string>("password", config.Password??"")
                             };
 
             var content = new FormUrlEncodedContent(body);
 
-            var responsecontec = await client.PostAsync("token", content);
+            var tokenResponse = await client.PostAsync("token", content);
 
-            var responseStream = await responsecontec.Content.ReadAsStringAsync();
-            return (items, responseStream);
+            var tokenJson = await tokenResponse.Content.ReadAsStringAsync();
+            return (config, tokenJson);
         }
 
         async void MoveFile(string sourceFile, string destinationFile)

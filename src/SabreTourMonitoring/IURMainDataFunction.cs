@@ -146,8 +146,8 @@ namespace SabreTourMonitoring
                             if (MissCheck == "MISS")
                             {
                                 int n = FullName.IndexOf("/");
-                                string mrsfirstname = FullName.Substring(n + 1, FullName.Length - (n + 1));
-                                string firstName = mrsfirstname.Substring(0, mrsfirstname.Length - 4);
+                                string missfirstname = FullName.Substring(n + 1, FullName.Length - (n + 1));
+                                string firstName = missfirstname.Substring(0, missfirstname.Length - 4);
                                 string lastName = FullName.Substring(0, n);
                                 if (firstName.Contains("MST"))
                                 {
@@ -212,8 +212,8 @@ namespace SabreTourMonitoring
                             if (MstrCheck == "MSTR")
                             {
                                 int n = FullName.IndexOf("/");
-                                string mrsfirstname = FullName.Substring(n + 1, FullName.Length - (n + 1));
-                                string firstName = mrsfirstname.Substring(0, mrsfirstname.Length - 4);
+                                string mstrfirstname = FullName.Substring(n + 1, FullName.Length - (n + 1));
+                                string firstName = mstrfirstname.Substring(0, mstrfirstname.Length - 4);
                                 string lastName = FullName.Substring(0, n);
                                 if (firstName.Contains("MD"))
                                 {
@@ -245,8 +245,8 @@ namespace SabreTourMonitoring
                             if (MsCheck == "MS")
                             {
                                 int n = FullName.IndexOf("/");
-                                string mrsfirstname = FullName.Substring(n + 1, FullName.Length - (n + 1));
-                                string firstName = mrsfirstname.Substring(0, mrsfirstname.Length - 2);
+                                string msfirstname = FullName.Substring(n + 1, FullName.Length - (n + 1));
+                                string firstName = msfirstname.Substring(0, msfirstname.Length - 2);
                                 string lastName = FullName.Substring(0, n);
                                 if (firstName.Contains("MST"))
                                 {
