@@ -63,7 +63,6 @@ namespace SabreTourMonitoring
                             M5Segments = iurMainData.GetM5SegmentData(FilePath, Id),
                         };
 
-                        var data = JsonConvert.SerializeObject(iurTotalData);
                         iurque.Enqueue(iurTotalData);
 
                         var destinationFile = config.FolderToMove + FileName;
@@ -80,8 +79,6 @@ namespace SabreTourMonitoring
                             }
                             if (item.M2SegmentList.Count>0 && item.M3SegmentList.Count>0 && item.M1SegmentList.Count>0)
                             {
-                                string serializedItem = JsonConvert.SerializeObject(item);
-
                                 var response = await client.PostAsJsonAsync("Etpir/InsertSabreFileMonitoringInfo", item);
                                 Task<string> jsonString = response.Content.ReadAsStringAsync();
                                 jsonString.Wait();
